@@ -142,7 +142,7 @@ internal static class HostSpawner
 
         var where = point.transform.position;
         // Drop entries for monsters that have since been destroyed.
-        spawnedMonsters.RemoveAll(m => !(bool)m);
+        spawnedMonsters.RemoveAll(m => !m);
         foreach (var entry in monster.Setup.spawnObjects.Where(p => p != null && p.IsValid()))
         {
             var instance = Instantiate(entry, where, Quaternion.identity, EnemyFloaterHalloweenState.SpawnData(entry));
