@@ -109,9 +109,9 @@ internal static class HostSpawner
         }
 
         // Valuables and boxes get a random yaw around the vertical axis only.
-        var prefab = Instantiate(spawnable.Prefab, position, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f));
+        var instance = Instantiate(spawnable.Prefab, position, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f));
         // Give a valuable its dollar value right away.
-        if (prefab && prefab.TryGetComponent<ValuableObject>(out var valuable))
+        if (instance && instance.TryGetComponent<ValuableObject>(out var valuable))
             valuable.DollarValueSetLogic();
 
         return spawnable.Name;
