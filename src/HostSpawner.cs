@@ -82,7 +82,7 @@ internal static class HostSpawner
     /// Sends event 182 with an {ok, message} pair to the requesting actor only.
     /// </summary>
     private static void Reply(int sender, bool ok, string message)
-        => Net.ToActor(sender, 182, new object[] { ok, message });
+        => Net.ToActor(sender, Net.Reply, new object[] { ok, message });
 
     private static string SpawnItem(string key, Vector3 position, out string error)
     {

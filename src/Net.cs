@@ -12,7 +12,7 @@ namespace WeaponSpawner;
 internal static class Net
 {
     private const byte Request = 181;
-    private const byte Reply = 182;
+    public const byte Reply = 182;
 
     public static int LocalActor => PhotonNetwork.LocalPlayer.ActorNumber;
 
